@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.IO;
-using BaseInterface;
 using System.Collections.Generic;
 
 using LuaInterface;
