@@ -19,6 +19,14 @@ namespace BelmeRio
         {
         }
 
+        /// <summary>
+        /// Facade持有的ResourceManager
+        /// </summary>
+        public static ResourceManager Instance
+        {
+            get { return AppFacade.Instance.GetManager<ResourceManager>("ResourceManager"); }
+        }
+
         ELTools.ResourceManager ELResMgr
         {
             get { return elMgr; }

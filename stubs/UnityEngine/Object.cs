@@ -63,7 +63,7 @@ namespace UnityEngine
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
         public bool activeSelf { get { return m_active; } }
-        public bool activeInHierarchy { get { return m_active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
+        public bool activeInHierarchy { get { return m_active && !destroyed && (transform == null || transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
         public GameObject gameObject { get { return this; } }
 
         public GameObject() : this("New Game Object") { }
@@ -146,10 +146,13 @@ namespace UnityEngine
                 if (child.gameObject.m_active) child.gameObject.OnActiveChanged(active);
         }
 
-        public static GameObject FindGameObjectWithTag(string tag)
+        public static GameObject Find(string name) { return FindActive(go => go.name == name); }
+        public static GameObject FindGameObjectWithTag(string tag) { return FindActive(go => go.tag == tag); }
+
+        static GameObject FindActive(Func<GameObject, bool> match)
         {
-            return Player.components.Where(c => !c.destroyed && c is Transform && c.gameObject.tag == tag && c.gameObject.activeInHierarchy)
-                .Select(c => c.gameObject).FirstOrDefault();
+            return Player.components.Where(c => !c.destroyed && c is Transform && c.gameObject.activeInHierarchy)
+                .Select(c => c.gameObject).FirstOrDefault(match);
         }
 
         internal GameObject Clone(Transform parent)
@@ -166,7 +169,7 @@ namespace UnityEngine
                 Component cc = (Component)Activator.CreateInstance(c.GetType(), true);
                 for (Type t = c.GetType(); t != typeof(Component); t = t.BaseType)
                     foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
-                        f.SetValue(cc, f.GetValue(c));
+                        if (!f.IsNotSerialized) f.SetValue(cc, f.GetValue(c));
                 cc.gameObject = copy;
                 copy.components.Add(cc);
                 Player.Register(cc);

@@ -1,0 +1,14 @@
+// Stand-in for the maker's ELTools inspector attributes: markers with no behaviour.
+using System;
+
+namespace ELTools
+{
+    public class ReadOnlyAttribute : Attribute { }
+
+    public class InspectorTagAttribute : Attribute
+    {
+        public enum TagColor { Orange, Red, Yellow, Green, Blue }
+
+        public InspectorTagAttribute(TagColor color, string tag) { }
+    }
+}
