@@ -60,6 +60,8 @@ public class UpdateFunction : MonoBehaviour {
                     stopwatch.Start();
                 }
                 
+                // Cleared here so only a RemoveTimer made by this callback counts.
+                skip = false;
                 allTimers[i].callback.Call();
                 if (recordTime)
                 {
@@ -68,8 +70,8 @@ public class UpdateFunction : MonoBehaviour {
                     recordTime = false;
 
                 }
-                // A RemoveTimer call during a callback sets skip, so this timer's record and count
-                // are left alone because index i may no longer point at it.
+                // A RemoveTimer call during this callback sets skip, so this timer's record and
+                // count are left alone because index i may no longer point at it.
                 if (skip)
                 {
                     skip = false;

@@ -436,6 +436,7 @@ namespace BelmeRio
         {
             // With m_curCellCount 0 the range becomes (0, -1).
             cellIdx = Mathf.Clamp(cellIdx, 0, m_curCellCount-1);
+            var lineIdx = cellIdx / perLineMaxCount;
             if (scrollRect.horizontal)
             {
                 if (ScrollViewLength >= content.sizeDelta.x)
@@ -444,7 +445,7 @@ namespace BelmeRio
                 }
                 else
                 {
-                    var posX = -maskAdjustX - cellWidthSpace * cellIdx - cellIdx * cellWidth;
+                    var posX = -maskAdjustX - cellWidthSpace * lineIdx - lineIdx * cellWidth;
 
                     // Clamped so the view never passes the content end, e.g. width 1000, view 400:
                     // posX stops at -600.
@@ -464,7 +465,7 @@ namespace BelmeRio
                 }
                 else
                 {
-                    var posY = maskAdjustY + cellHeightSpace * cellIdx + cellIdx * cellHeight;
+                    var posY = maskAdjustY + cellHeightSpace * lineIdx + lineIdx * cellHeight;
                     if ((posY + ScrollViewLength)  > content.sizeDelta.y)
                     {
                         posY = content.sizeDelta.y - ScrollViewLength;

@@ -76,7 +76,6 @@ namespace ELTools
                 if (!prefab) return null;
                 clone = Instantiate(prefab);
             }
-            clone.SetActive(true);
             clones[clone] = requester;
             return clone;
         }

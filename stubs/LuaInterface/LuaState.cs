@@ -25,10 +25,18 @@ namespace LuaInterface
 
     public class LuaState : IDisposable
     {
-        // Helpers the C# side keeps in the registry: class tables index through .get/.base and
-        // assign through .set; ubox maps a handle to its one userdata while Lua holds it.
+        // Helpers kept in the registry. A C# function reaches Lua wrapped: it reports an error by
+        // returning (cs.err, message) and the wrapper raises it, so lua_error never unwinds managed
+        // frames (Mono loses track of its frames when it does). Class tables index through .get
+        // and .base and assign through .set; cs.ubox maps a handle to its one userdata.
         const string Boot = @"
-local gc, tostr = ...
+local gc, tostr, log = ...
+local R, ERR = debug.getregistry(), {}
+local function check(...)
+  if rawequal((...), ERR) then error(select(2, ...), 0) end
+  return ...
+end
+local function wrap(f) return function(...) return check(f(...)) end end
 local function index(o, k)
   local c = type(o) == 'table' and o or getmetatable(o)
   while c do
@@ -51,14 +59,14 @@ local function newindex(o, k, v)
   if t or o ~= c then error('field or property ' .. tostring(k) .. ' does not exist', 2) end
   rawset(o, k, v)
 end
-local function newclass(m, name, base)
+R['cs.newclass'] = function(m, name, base)
   local c = {['.get'] = {}, ['.set'] = {}, ['.base'] = base, __index = index, __newindex = newindex}
   m[name] = c
   setmetatable(c, c)
   rawset(c, '__gc', gc) -- after setmetatable, so that only the instances are finalized
   return c
 end
-local function find(name)
+R['cs.find'] = function(name)
   local v = _G
   for k in string.gmatch(name, '[^.]+') do
     if type(v) ~= 'table' then return nil end
@@ -66,7 +74,15 @@ local function find(name)
   end
   return type(v) == 'function' and v or nil
 end
-return debug.traceback, setmetatable({}, {__mode = 'v'}), newclass, find, {__gc = gc, __tostring = tostr}";
+log = wrap(log)
+R['cs.print'] = function(...)
+  local t = table.pack(...)
+  for i = 1, t.n do t[i] = tostring(t[i]) end
+  log(table.concat(t, '\t', 1, t.n))
+end
+R['cs.err'], R['cs.wrap'], R['cs.traceback'] = ERR, wrap, debug.traceback
+R['cs.ubox'] = setmetatable({}, {__mode = 'v'})
+R['cs.meta'] = {__gc = gc, __tostring = wrap(tostr)}";
 
         static readonly Dictionary<IntPtr, LuaState> states = new Dictionary<IntPtr, LuaState>();
         static readonly List<KeraLua.LuaFunction> alive = new List<KeraLua.LuaFunction>();
@@ -77,7 +93,6 @@ return debug.traceback, setmetatable({}, {__mode = 'v'}), newclass, find, {__gc 
         readonly Dictionary<object, int> handles = new Dictionary<object, int>(new RefEq());
         readonly Dictionary<Type, int> classes = new Dictionary<Type, int>();
         readonly List<string> paths = new List<string>();
-        readonly int traceback, ubox, newclass, find, defaultMeta;
 
         public LuaState()
         {
@@ -87,12 +102,8 @@ return debug.traceback, setmetatable({}, {__mode = 'v'}), newclass, find, {__gc 
             L.LoadString(Boot, "LuaState");
             L.PushCFunction(Keep(Gc));
             L.PushCFunction(Keep(ToLua.op_ToString));
-            L.Call(2, 5);
-            defaultMeta = L.Ref(LuaRegistry.Index);
-            find = L.Ref(LuaRegistry.Index);
-            newclass = L.Ref(LuaRegistry.Index);
-            ubox = L.Ref(LuaRegistry.Index);
-            traceback = L.Ref(LuaRegistry.Index);
+            L.PushCFunction(Keep(Log));
+            L.Call(3, 0);
         }
 
         internal static LuaState Get(IntPtr L) { return states[Lua.FromIntPtr(L).MainThread.Handle]; }
@@ -104,10 +115,17 @@ return debug.traceback, setmetatable({}, {__mode = 'v'}), newclass, find, {__gc 
             return d;
         }
 
+        void PushFunction(LuaCSFunction f)
+        {
+            L.GetField(LuaRegistry.Index, "cs.wrap");
+            L.PushCFunction(Keep(f));
+            L.Call(1, 1);
+        }
+
         // Like tolua, print goes to Unity's console.
         public void Start()
         {
-            L.PushCFunction(Keep(Print));
+            L.GetField(LuaRegistry.Index, "cs.print");
             L.SetGlobal("print");
         }
 
@@ -140,7 +158,7 @@ return debug.traceback, setmetatable({}, {__mode = 'v'}), newclass, find, {__gc 
         public LuaFunction GetFunction(string name)
         {
             int top = PushTraceback();
-            L.RawGetInteger(LuaRegistry.Index, find);
+            L.GetField(LuaRegistry.Index, "cs.find");
             L.PushString(name);
             return (LuaFunction)Invoke(top, 1)[0];
         }
@@ -163,7 +181,7 @@ return debug.traceback, setmetatable({}, {__mode = 'v'}), newclass, find, {__gc 
         public void BeginClass(Type t, Type baseType, string name = null)
         {
             int b;
-            L.RawGetInteger(LuaRegistry.Index, newclass);
+            L.GetField(LuaRegistry.Index, "cs.newclass");
             L.PushCopy(-2);
             L.PushString(name ?? t.Name);
             if (baseType != null && classes.TryGetValue(baseType, out b)) L.RawGetInteger(LuaRegistry.Index, b);
@@ -176,7 +194,7 @@ return debug.traceback, setmetatable({}, {__mode = 'v'}), newclass, find, {__gc 
         public void RegFunction(string name, LuaCSFunction f)
         {
             L.PushString(name);
-            L.PushCFunction(Keep(f));
+            PushFunction(f);
             L.RawSet(-3);
         }
 
@@ -190,13 +208,14 @@ return debug.traceback, setmetatable({}, {__mode = 'v'}), newclass, find, {__gc 
         public void RegVar(string name, LuaCSFunction get, LuaCSFunction set)
         {
             L.GetField(-1, ".get");
-            L.PushCFunction(Keep(get));
+            PushFunction(get);
             L.SetField(-2, name);
-            L.GetField(-2, ".set");
-            if (set != null) L.PushCFunction(Keep(set));
-            else L.PushNil();
+            L.Pop(1);
+            if (set == null) return;
+            L.GetField(-1, ".set");
+            PushFunction(set);
             L.SetField(-2, name);
-            L.Pop(2);
+            L.Pop(1);
         }
 
         public void EndClass() { L.Pop(1); }
@@ -211,7 +230,7 @@ return debug.traceback, setmetatable({}, {__mode = 'v'}), newclass, find, {__gc 
         internal int PushTraceback()
         {
             int top = L.GetTop();
-            L.RawGetInteger(LuaRegistry.Index, traceback);
+            L.GetField(LuaRegistry.Index, "cs.traceback");
             return top;
         }
 
@@ -249,8 +268,8 @@ return debug.traceback, setmetatable({}, {__mode = 'v'}), newclass, find, {__gc 
         // nearest registered type.
         void PushUserData(Lua l, object o)
         {
-            int h, meta = 0;
-            l.RawGetInteger(LuaRegistry.Index, ubox);
+            int h, meta;
+            l.GetField(LuaRegistry.Index, "cs.ubox");
             bool known = handles.TryGetValue(o, out h);
             if (known && l.RawGetInteger(-1, h) == LuaType.UserData)
             {
@@ -266,9 +285,10 @@ return debug.traceback, setmetatable({}, {__mode = 'v'}), newclass, find, {__gc 
                 handles[o] = h;
             }
             Marshal.WriteInt32(l.NewUserData(4), h);
-            for (Type t = o.GetType(); t != null; t = t.BaseType)
-                if (classes.TryGetValue(t, out meta)) break;
-            l.RawGetInteger(LuaRegistry.Index, meta == 0 ? defaultMeta : meta);
+            Type t = o.GetType();
+            while (t != null && !classes.TryGetValue(t, out meta)) t = t.BaseType;
+            if (t == null) l.GetField(LuaRegistry.Index, "cs.meta");
+            else l.RawGetInteger(LuaRegistry.Index, classes[t]);
             l.SetMetaTable(-2);
             l.PushCopy(-1);
             l.RawSetInteger(-3, h);
@@ -287,7 +307,7 @@ return debug.traceback, setmetatable({}, {__mode = 'v'}), newclass, find, {__gc 
                 case LuaType.UserData:
                     i = l.AbsIndex(i);
                     int h = Marshal.ReadInt32(l.ToUserData(i));
-                    l.RawGetInteger(LuaRegistry.Index, ubox);
+                    l.GetField(LuaRegistry.Index, "cs.ubox");
                     l.RawGetInteger(-1, h);
                     bool ours = l.RawEqual(-1, i);
                     l.Pop(2);
@@ -301,7 +321,7 @@ return debug.traceback, setmetatable({}, {__mode = 'v'}), newclass, find, {__gc 
             Lua l = Lua.FromIntPtr(p);
             LuaState s = Get(p);
             int h = Marshal.ReadInt32(l.ToUserData(1));
-            l.RawGetInteger(LuaRegistry.Index, s.ubox);
+            l.GetField(LuaRegistry.Index, "cs.ubox");
             if (l.RawGetInteger(-1, h) == LuaType.Nil && s.objs[h] != null)
             {
                 s.handles.Remove(s.objs[h]);
@@ -311,21 +331,11 @@ return debug.traceback, setmetatable({}, {__mode = 'v'}), newclass, find, {__gc 
             return 0;
         }
 
-        static int Print(IntPtr p)
+        static int Log(IntPtr p)
         {
             try
             {
-                Lua l = Lua.FromIntPtr(p);
-                string[] parts = new string[l.GetTop()];
-                for (int i = 0; i < parts.Length; i++)
-                {
-                    l.GetGlobal("tostring");
-                    l.PushCopy(i + 1);
-                    l.Call(1, 1);
-                    parts[i] = l.ToString(-1, false);
-                    l.Pop(1);
-                }
-                UnityEngine.Debug.Log(string.Join("\t", parts));
+                UnityEngine.Debug.Log(Lua.FromIntPtr(p).ToString(1, false));
                 return 0;
             }
             catch (Exception e)

@@ -1,5 +1,7 @@
 // Stand-in for tolua's LuaDLL and ToLua: what the generated wraps call, on the real lua_State.
 using System;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using KeraLua;
 using UnityEngine;
 
@@ -9,12 +11,17 @@ namespace LuaInterface
     {
         public static int lua_gettop(IntPtr L) { return Lua.FromIntPtr(L).GetTop(); }
 
-        public static double luaL_checknumber(IntPtr L, int pos) { return Lua.FromIntPtr(L).CheckNumber(pos); }
+        public static double luaL_checknumber(IntPtr L, int pos)
+        {
+            Lua l = Lua.FromIntPtr(L);
+            if (!l.IsNumber(pos)) throw ToLua.TypeError(l, pos, "number");
+            return l.ToNumber(pos);
+        }
 
         public static bool luaL_checkboolean(IntPtr L, int pos)
         {
             Lua l = Lua.FromIntPtr(L);
-            if (!l.IsBoolean(pos)) ToLua.TypeError(l, pos, "boolean");
+            if (!l.IsBoolean(pos)) throw ToLua.TypeError(l, pos, "boolean");
             return l.ToBoolean(pos);
         }
 
@@ -23,20 +30,33 @@ namespace LuaInterface
             return luaL_throw(L, e.Message);
         }
 
-        // Raises a Lua error: lua_error jumps back into Lua and never returns.
+        // Returns (cs.err, msg): the function's Lua wrapper raises msg as a Lua error.
         public static int luaL_throw(IntPtr L, string msg)
         {
             Lua l = Lua.FromIntPtr(L);
+            l.GetField(LuaRegistry.Index, "cs.err");
             l.PushString(msg);
-            return l.Error();
+            return 2;
         }
     }
 
     public static class ToLua
     {
-        internal static void TypeError(Lua l, int pos, string expected, string got = null)
+        // KeraLua 1.4.11's LuaDebug.NameWhat returns what instead: read the field itself.
+        static readonly FieldInfo nameWhat = typeof(LuaDebug).GetField("nameWhat", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        // Lua's luaL_argerror message; level 1 is the wrapper, called as the C function would be.
+        internal static LuaException TypeError(Lua l, int pos, string expected, string got = null)
         {
-            l.ArgumentError(pos, expected + " expected, got " + (got ?? l.TypeName(pos)));
+            LuaDebug ar = new LuaDebug();
+            string name = "?";
+            got = got ?? l.TypeName(pos);
+            if (l.GetStack(1, ref ar) != 0 && l.GetInfo("n", ref ar) && ar.Name != null)
+            {
+                name = ar.Name;
+                if (Marshal.PtrToStringAnsi((IntPtr)nameWhat.GetValue(ar)) == "method") pos--;
+            }
+            return new LuaException(string.Format("bad argument #{0} to '{1}' ({2} expected, got {3})", pos, name, expected, got));
         }
 
         public static void CheckArgsCount(IntPtr L, int count)
@@ -52,14 +72,14 @@ namespace LuaInterface
             Lua l = Lua.FromIntPtr(L);
             if (l.IsNil(pos)) return null;
             object o = l.Type(pos) == LuaType.UserData ? LuaState.Get(L).ToObj(l, pos) : null;
-            if (!type.IsInstanceOfType(o)) TypeError(l, pos, type.FullName, o == null ? null : o.GetType().FullName);
+            if (!type.IsInstanceOfType(o)) throw TypeError(l, pos, type.FullName, o == null ? null : o.GetType().FullName);
             return o;
         }
 
         public static string CheckString(IntPtr L, int pos)
         {
             Lua l = Lua.FromIntPtr(L);
-            if (l.Type(pos) != LuaType.String && !l.IsNil(pos)) TypeError(l, pos, "string");
+            if (l.Type(pos) != LuaType.String && !l.IsNil(pos)) throw TypeError(l, pos, "string");
             return l.ToString(pos, false);
         }
 
@@ -72,10 +92,12 @@ namespace LuaInterface
         {
             Lua l = Lua.FromIntPtr(L);
             if (l.Type(pos) == LuaType.UserData) return (Color)LuaState.Get(L).ToObj(l, pos);
+            if (!l.IsTable(pos)) throw TypeError(l, pos, "Color");
             float[] v = new float[4];
             for (int i = 0; i < 4; i++)
             {
-                l.GetField(pos, "rgba".Substring(i, 1));
+                l.PushString("rgba".Substring(i, 1));
+                l.RawGet(pos);
                 v[i] = (float)l.ToNumber(-1);
                 l.Pop(1);
             }

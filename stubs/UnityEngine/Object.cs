@@ -183,8 +183,9 @@ namespace UnityEngine
         internal override void DestroyNow()
         {
             if (destroyed) return;
+            foreach (Component c in components.ToArray()) if (!(c is Transform)) c.DestroyNow();
             foreach (Transform child in transform.children.ToArray()) child.gameObject.DestroyNow();
-            foreach (Component c in components.ToArray()) c.DestroyNow();
+            transform.DestroyNow();
             destroyed = true;
             transform.SetParent(null);
         }
