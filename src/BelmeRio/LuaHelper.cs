@@ -108,9 +108,8 @@ namespace BelmeRio
 				if (obj && obj != null) {
 					double i = Math.Floor (value);
 					if(isper){
-						// Worked example: 12.345 becomes floor(1234.5) = 1234, then 12.34, then
-						// 12.
-						i = Math.Floor ((Math.Floor (value * 100f)) / 100f);
+						// Worked example: 12.345 becomes floor(1234.5) = 1234, then 12.34.
+						i = Math.Floor (value * 100f) / 100f;
 					}
 					txt.text = i.ToString () + constChar;
 				}
