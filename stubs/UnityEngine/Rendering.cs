@@ -85,7 +85,7 @@ namespace UnityEngine
     }
 
     [Flags]
-    public enum AdditionalCanvasShaderChannels { None = 0, TexCoord1 = 1, TexCoord2 = 2, TexCoord3 = 4, Normal = 8, Tangent = 16 }
+    public enum AdditionalCanvasShaderChannels { None = 0, TexCoord1 = 1 }
 
     public sealed class Canvas : Behaviour
     {
@@ -153,7 +153,7 @@ namespace UnityEngine
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
     }
 
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
+    public enum TextureFormat { RGB24 = 3 }
 
     public sealed class Texture2D : Texture
     {
@@ -205,9 +205,6 @@ namespace UnityEngine
             switch (Path.GetExtension(file).ToLowerInvariant())
             {
                 case ".mat": asset = new Material(Shader.Find("Standard")); break;
-                case ".png": asset = Texture2D.FromPng(File.ReadAllBytes(file)) ?? new Texture2D(0, 0); break;
-                case ".prefab": asset = new GameObject(name); break;
-                case ".shadervariants": asset = new ShaderVariantCollection(); break;
                 default: asset = new Object(); break;
             }
             asset.name = name;
