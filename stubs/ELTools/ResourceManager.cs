@@ -74,7 +74,7 @@ namespace ELTools
             {
                 GameObject prefab = GetAsset(bundle, asset, typeof(GameObject), requester) as GameObject;
                 if (!prefab) return null;
-                clone = Instantiate(prefab);
+                clone = Instantiate(prefab, null);
             }
             clones[clone] = requester;
             return clone;

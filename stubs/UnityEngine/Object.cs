@@ -33,8 +33,6 @@ namespace UnityEngine
             return original is Component ? (T)(Object)copy.GetComponent(original.GetType()) : (T)(Object)copy;
         }
 
-        public static T Instantiate<T>(T original) where T : Object { return Instantiate(original, null); }
-
         internal virtual void DestroyNow() { destroyed = true; }
     }
 
@@ -64,7 +62,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public bool activeSelf { get { return m_active; } }
         public bool activeInHierarchy { get { return m_active && !destroyed && (transform == null || transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
-        public GameObject gameObject { get { return this; } }
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name)
