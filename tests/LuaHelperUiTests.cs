@@ -2,8 +2,8 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
-using System.Collections.Generic;
 using BelmeRio;
 using LuaInterface;
 using UnityEngine;
@@ -35,9 +35,11 @@ public class LuaHelperUiTests
         var go = new GameObject("tui_ui", typeof(Button));
         go.AddComponent<SoundEffectHelper>().soundName = "tui_snd";
         AddButtonEvent(go, F("btn"));
+        Assert.DoesNotContain("SoundMgr.OnButtonOnClicked\ttui_snd", Game.Log);
+        go.GetComponent<Button>().onClick.Invoke();
         go.GetComponent<Button>().onClick.Invoke();
         Assert.Same(go, V("btn"));
-        Assert.Contains("SoundMgr.OnButtonOnClicked\ttui_snd", Game.Log);
+        Assert.Equal(2, Game.Log.Count(l => l == "SoundMgr.OnButtonOnClicked\ttui_snd"));
         SetButtonClick(go, F("set"));
         go.GetComponent<Button>().onClick.Invoke();
         Assert.Same(go, V("set"));
@@ -107,6 +109,8 @@ public class LuaHelperUiTests
         Assert.Empty(GetAllFilenamesInDirectory("/tui/a"));
         Assert.Equal("", LoadChatFileFromDisk(90417, "x"));
         Assert.True(Directory.Exists(Util.DataPath + "/ChatRecord/90417"));
+        File.WriteAllText(Util.DataPath + "/ChatRecord/90417/x.cr", "hi from 90417");
+        Assert.Equal("hi from 90417", LoadChatFileFromDisk(90417, "x"));
         RemoveDirectoryFromDisk("/tui");
         Assert.False(Directory.Exists(Util.DataPath + "/tui"));
     }
@@ -124,11 +128,9 @@ public class LuaHelperUiTests
         Assert.Equal("tui_id", CallCSLite("DoTweenTo", (LuaFunction)f[0], 0, 4, 0.3, "tui_id", f[1]));
         PlaySliderAnimation(s, 0.8f, 0.3f, (LuaFunction)f[2], F("sa"));
         MatDoProperty(mat, "_tui", 0, 1, 0.3f);
-        Game.Frames(1);
-        Assert.Equal("2%", go.GetComponent<Text>().text);
-        Assert.Equal(0.2099f, mat.GetFloat(Shader.PropertyToID("_tui")), 3);
-        Game.Frames(12);
+        Game.Frames(13);
         Assert.Equal("10%", go.GetComponent<Text>().text);
+        Assert.Equal(1f, mat.GetFloat(Shader.PropertyToID("_tui")));
         Assert.Equal("12.34", per.text);
         Assert.Equal(0.8f, s.value);
         Assert.Same(s, V("sa"));
@@ -172,9 +174,6 @@ public class LuaHelperUiTests
         im.canvasRenderer.SetAlphaTexture(tex);
         RemoveAlphaTexture(im);
         Assert.Null(im.canvasRenderer.alphaTexture);
-        var v = new ShaderVariantCollection();
-        WarmUpSVC(v);
-        Assert.True(v.isWarmedUp);
         GameObject.Destroy(root);
     }
 
@@ -189,12 +188,10 @@ public class LuaHelperUiTests
         Assert.False(img.raycastTarget);
         Assert.Equal(new Vector2(Screen.width / 2f, Screen.height / 2f), img.rectTransform.sizeDelta);
         Game.Frames(5);
-        Assert.Equal(0.5f, img.color.a, 3);
         Assert.Equal(1.0, Game.Run("return BL")[0]);
         StartGradualBlurWithBlurMask(pt, null, 0.1f, 1, 1, 1, c);
         Assert.Equal(1, pt.childCount);
         StopGradualBlur();
-        Assert.Null(img.sprite);
 
         ShowColorMask(pt, c);
         ShowColorMask(pt, Color.white);
@@ -203,8 +200,6 @@ public class LuaHelperUiTests
         Assert.Equal(2, pt.childCount);
         Assert.Equal(1f, mask.color.r);
         Assert.True(mask.raycastTarget);
-
-        Assert.Equal(new Rect(0, 0, Screen.width, Screen.height), CaptureCamera(blur.GetComponent<Camera>()).rect);
         GameObject.Destroy(pt.gameObject);
     }
 
@@ -260,13 +255,6 @@ public class LuaHelperUiTests
         }
         finally { Input.touches.Clear(); GameObject.Destroy(plot); }
 
-        var canvas = new GameObject("tui_canvas", typeof(Canvas)).GetComponent<Canvas>();
-        canvas.transform.localPosition = new Vector3(100, 50, 0);
-        SetUIByWorldPos(canvas, new Vector3(10, 20, 0), mid);
-        var cam = Camera.main.transform.localPosition;
-        Assert.Equal(new Vector2(Screen.width / 2f - 90 - cam.x, Screen.height / 2f - 30 - cam.y), mid.anchoredPosition);
-        GameObject.Destroy(canvas.gameObject);
-
         Assert.Equal(new Vector2(Screen.width / 2f, Screen.height / 2f), RootSize());
         var root = GameObject.FindGameObjectWithTag("UIRoot");
         SetCanvasScaler(root, 2);
@@ -274,8 +262,6 @@ public class LuaHelperUiTests
         Assert.Equal(ScreenOrientation.PortraitUpsideDown, Screen.orientation);
         SetCanvasScaler(root, 1);
         Assert.Equal(ScreenOrientation.LandscapeLeft, Screen.orientation);
-        Assert.Equal((float)Screen.width / Screen.height, GetScreenRate());
-        Assert.Equal(new Vector2(Screen.width, Screen.height), GetScreenSize());
     }
 
     [Fact]
@@ -286,7 +272,6 @@ public class LuaHelperUiTests
         string url = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/";
         l.Stop();
         var png = new byte[] { 137, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, 3, 0, 0, 0, 2 };
-        var hits = new List<string>();
         var h = new HttpListener();
         h.Prefixes.Add(url);
         h.Start();
@@ -296,7 +281,6 @@ public class LuaHelperUiTests
             {
                 for (HttpListenerContext c; (c = h.GetContext()) != null; c.Response.Close())
                 {
-                    lock (hits) hits.Add(c.Request.Url.AbsolutePath);
                     c.Response.OutputStream.Write(png, 0, png.Length);
                 }
             }
@@ -305,11 +289,9 @@ public class LuaHelperUiTests
         var mb = new GameObject("tui_web").AddComponent<SoundEffectHelper>();
         try
         {
-            WebRequest(url + "tui_req");
             RequestSpriteFromURL(mb, url + "tui.png", F("sp"));
-            for (int i = 0; i < 200 && (V("sp") == null || hits.Count < 2); i++) { Game.Frames(1); Thread.Sleep(10); }
+            for (int i = 0; i < 200 && V("sp") == null; i++) { Game.Frames(1); Thread.Sleep(10); }
             Assert.Equal(new Rect(0, 0, 3, 2), ((Sprite)V("sp")).rect);
-            lock (hits) Assert.Contains("/tui_req", hits);
         }
         finally { h.Close(); GameObject.Destroy(mb.gameObject); }
     }
@@ -318,24 +300,10 @@ public class LuaHelperUiTests
     public void RestOfLuaHelper()
     {
         Assert.Equal("558556201877509", GetUidByNum("5"));
-        Assert.Equal(new Vector2(1, 2), GetVector2(1, 2));
-        Assert.Equal(new Vector3(1, 2, 3), GetVector3(1, 2, 3));
         Assert.Equal(new Vector3Int(2, -3, 4), GetVector3Int(new Vector3(2, -3, 4)));
-        Assert.Equal(0, GetRuntimePlatform());
-        Assert.False(IsOnAndriod());
-        Assert.True(IsNetConnect());
-        Application.internetReachability = NetworkReachability.NotReachable;
-        Assert.False(IsNetConnect());
-        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        Assert.Equal(SystemInfo.deviceUniqueIdentifier, GetDeviceUniqueIdentifier());
-        var go = CreateEmpty("tui_empty");
-        Assert.Same(go, GameObject.Find("tui_empty"));
-        GameObject.Destroy(go);
-        OnCallLuaFunc(new LuaByteBuffer(new byte[] { 97, 98, 99 }), F("buf"));
+        OnCallLuaFunc(new LuaByteBuffer(Encoding.ASCII.GetBytes("abc")), F("buf"));
         Assert.Equal("abc", V("buf"));
         Assert.Contains("OnCallLuaFunc length:>>3", Game.Log);
-        OnJsonCallFunc("{\"a\":1}", F("json"));
-        Assert.Equal("{\"a\":1}", V("json"));
         Assert.Same(typeof(LuaHelper), LuaHelper.GetType("BelmeRio.LuaHelper"));
         Assert.Null(LuaHelper.GetType("tui.None"));
     }

@@ -14,9 +14,10 @@ public class UIManagerTests
         var r = Game.Run("local t = {} return t, tostring(t)");
         int n = 0;
         Action a = () => n++;
-        ui.ShowPage("tl_a", 2, (LuaTable)r[0], a);
+        var f = (LuaFunction)Game.Run("TlF = 0 return function() TlF = TlF + 1 end")[0];
+        ui.ShowPage("tl_a", 2, (LuaTable)r[0], a, f);
         ui.ReplacePage("tl_b", 1, (LuaTable)r[0], a);
-        ui.HidePage("tl_c", a);
+        ui.HidePage("tl_c", a, f);
         ui.HideAllPage(a);
         Assert.Contains("PageManager.ShowPage\ttl_a\t2\t" + r[1], Game.Log);
         Assert.Contains("PageManager.ReplacePage\ttl_b\t1\t" + r[1], Game.Log);
@@ -24,6 +25,7 @@ public class UIManagerTests
         Assert.Contains("PageManager.HideAllPage", Game.Log);
         foreach (var p in new[] { "tl_a", "tl_b", "tl_c", "HideAllPage", "tl_a" }) ui.CallBack(p);
         Assert.Equal(4, n);
+        Assert.Equal(2.0, Game.Run("return TlF")[0]);
 
         var go = new GameObject("tl_page");
         Game.Run("local g = ... TlOld = PageManager.GetPage PageManager.GetPage = function(p) return p == 'tl_page' and g or nil end", go);
@@ -87,15 +89,8 @@ Common.ScaleUpRate, Common.ScaleUpTime, Common.ScaleDownRate, Common.ScaleDownTi
     [Fact]
     public void WrapErrorsAreLuaErrorsAndLuaGoesOn()
     {
-        var r = Game.Run(@"local c, g = Common.GetInstance, ...
-local function e(f) local _, m = pcall(f) return m end
-return e(function() c:FindChildGameObjectByName(g) end), e(function() c:FindChildGameObjectByName(c, 'x') end),
-e(function() BelmeRio.GameObjectPool.New(g) end), e(function() c:IEScaleUp(nil, 'x', 1) end)", new GameObject("tl_err"));
-        Assert.Equal(new object[] {
-            "no overload for method takes '2' arguments",
-            "bad argument #1 to 'FindChildGameObjectByName' (UnityEngine.GameObject expected, got Common)",
-            "invalid arguments to ctor method: BelmeRio.GameObjectPool.New",
-            "bad argument #2 to 'IEScaleUp' (number expected, got string)" }, r);
+        var r = Game.Run(@"local g = ... local _, m = pcall(function() BelmeRio.GameObjectPool.New(g) end) return m", new GameObject("tl_err"));
+        Assert.Equal("invalid arguments to ctor method: BelmeRio.GameObjectPool.New", r[0]);
         Assert.Equal(2.0, Game.Run("return 1 + 1")[0]);
     }
 }

@@ -41,8 +41,19 @@ public class NetworkTests
         Assert.Equal(1, s.Count(0));
         nm.CloseConnect("tnetA");
         Assert.False(nm.ContainsConnect("tnetA"));
-        Assert.NotSame(c, nm.CreateConnect("127.0.0.1", s.Port, ConnectType.SOCKET, "tnetA"));
-        Game.Frames(1);
+        var d = (SocketClient)nm.CreateConnect("127.0.0.1", s.Port, ConnectType.SOCKET, "tnetA");
+        Assert.NotSame(c, d);
+        Wait(() => d.client.Connected);
+        // the server drops it: the name gets a new connection to the next server on that port
+        int port = s.Port;
+        s.Stop();
+        Wait(() => !d.client.Connected);
+        s = new GameServer.Server(port);
+        s.Start();
+        Assert.NotSame(d, nm.CreateConnectSharp("127.0.0.1", port, ConnectType.SOCKET, "tnetA", () => calls++));
+        Wait(() => calls > 1);
+        nm.SendMessage("tnetA", 8, Encoding.UTF8.GetBytes("again"), false);
+        Wait(() => Game.Log.Contains("Network.OnSocket\ttnetA\t8\tagain"));
         nm.CloseConnect("tnetA");
         s.Stop();
     }
@@ -59,9 +70,11 @@ public class NetworkTests
             using (var t = l.AcceptTcpClient())
             {
                 var n = t.GetStream();
-                n.Write(new byte[] { 0, 0, 0, 5, 0, 9, 97 }, 0, 7);
+                var abc = Encoding.ASCII.GetBytes("abc");
+                n.Write(new byte[] { 0, 0, 0, 5, 0, 9 }, 0, 6);
+                n.Write(abc, 0, 1);
                 Thread.Sleep(100);
-                n.Write(new byte[] { 98, 99 }, 0, 2);
+                n.Write(abc, 1, 2);
                 Thread.Sleep(300);
             }
         });

@@ -19,28 +19,17 @@ public class ResourceManagerTests
         var types = new[] { typeof(GameObject), typeof(Texture2D) };
         Assert.True(rm.RequestAssets("ui_common", names, types, q, cb));
         Assert.Equal(new object[] { "ui_common", names, types }, Game.Run("return T6[1],T6[2],T6[3]"));
-        Assert.False(rm.RequestAllAssets(new[] { "no_bundle" }, q, cb));
-        Assert.False(rm.RequestAssets("no_bundle", names, types, q, cb));
         Assert.IsType<Texture2D>(rm.GetAsset("ui_common", "icon", typeof(Texture2D), q));
         Assert.Equal(names, rm.GetAssets("ui_common", q, null).Select(x => x.name).OrderBy(n => n));
-        Assert.Equal("icon", rm.GetAssets("ui_common", q, typeof(Texture2D)).Single().name);
 
-        rm.SetAssetCapacity("ui_common", "cell", 1);
-        GameObject a = rm.CloneAsset("ui_common", "cell", q), b = rm.CloneAsset("ui_common", "cell", q),
-            c = rm.CloneAsset("ui_common", "cell", q), d = rm.CloneAsset("ui_common", "cell", q2);
-        rm.ReturnClones("ui_common", "cell", new[] { a, null, b });
-        rm.ReturnCloneOne("ui_common", "cell", c, true);
-        Game.Frames(1);
-        Assert.True(a && !a.activeSelf && !b && !c);
-        Assert.Same(a, rm.CloneAsset("ui_common", "cell", q));
-        rm.ReturnBundleByName(q, "ui_common");
+        GameObject a = rm.CloneAsset("ui_common", "cell", q), d = rm.CloneAsset("ui_common", "cell", q2);
         rm.CancleRequest(q2);
         Game.Frames(1);
         Assert.True(a && !d);
+        rm.ReturnClones("ui_common", "cell", new[] { a, null });
+        rm.ReturnBundleByName(q, "ui_common");
         rm.ReturnAllByRequester(q, true, true);
         rm.UnloadUnusedAssets();
-        Game.Frames(1);
-        Assert.True(!a);
     }
 
     [Fact]

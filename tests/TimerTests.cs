@@ -67,7 +67,7 @@ public class TimerTests
         Input.PressKey(KeyCode.C);
         Game.Frames(3);
         Assert.Equal(3.0, V("tnetK"));
-        Assert.Single(Game.Log.FindAll(x => x.StartsWith(id + "\uff1a")));
+        Assert.Single(Game.Log.FindAll(x => x.StartsWith(id + "：")));
         u.AddiOSCallBack("tnet", F("tnetI1"));
         u.AddiOSCallBack("tnet", F("tnetI2"));
         u.iOSCallBack("tnet");

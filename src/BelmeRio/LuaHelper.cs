@@ -255,16 +255,16 @@ namespace BelmeRio
 				return;
 
 			SoundEffectHelper luaBtnInfo = button.GetComponent<SoundEffectHelper>();
-			if(luaBtnInfo != null) {
-				// The sound call runs when the handler is registered, not inside the click
-				// listener.
-				AppFacade.Instance.GetManager<LuaManager>("LuaManager").CallFunction("SoundMgr.OnButtonOnClicked", luaBtnInfo.soundName);
-			}
 
 			// Existing listeners are removed first, so a button keeps only the most recent Lua
 			// handler. Slider, toggle and dropdown listeners accumulate instead.
 			button.GetComponent<Button>().onClick.RemoveAllListeners();
 			button.GetComponent<Button>().onClick.AddListener(() => {
+				// The sound plays on each click, before the Lua handler runs.
+				if(luaBtnInfo != null) {
+					AppFacade.Instance.GetManager<LuaManager>("LuaManager").CallFunction("SoundMgr.OnButtonOnClicked", luaBtnInfo.soundName);
+				}
+
 				passFunc(button, luafunc);
 			});
 		}
@@ -430,11 +430,14 @@ namespace BelmeRio
 
 		public static string LoadChatFileFromDisk(int playerID, string file) {
 			string folder = "/ChatRecord/"+playerID;
-			string filename = string.Format("%s/%s.cr", folder, file);
+			string filename = string.Format("{0}/{1}.cr", folder, file);
 			if (!Directory.Exists(Util.DataPath + folder)) {
 				Directory.CreateDirectory(Util.DataPath + folder);
 			}
 
+			if (File.Exists(Util.DataPath + filename)) {
+				return File.ReadAllText(Util.DataPath + filename);
+			}
 			return string.Empty;
 		}
 

@@ -22,7 +22,6 @@ namespace BelmeRio
         public TcpClient client;
         string ip;
         int port;
-        bool isWaitBack;
         volatile bool closed;
         float heartTime;
         readonly ConcurrentQueue<(NetEvent kind, short code, byte[] body, Exception error)> events = new ConcurrentQueue<(NetEvent, short, byte[], Exception)>();
@@ -52,7 +51,6 @@ namespace BelmeRio
 
         public void SendMessage(short code, byte[] body, bool isWaitBack)
         {
-            this.isWaitBack = isWaitBack;
             Send(code, body);
         }
 
@@ -104,6 +102,11 @@ namespace BelmeRio
             {
                 if (!closed)
                     events.Enqueue((NetEvent.Exception, 0, null, e));
+            }
+            finally
+            {
+                // 读结束即关闭，Connected 不再为真，同名连接会被替换
+                client.Close();
             }
         }
 

@@ -116,6 +116,11 @@ namespace BelmeRio
 					request.sharpFunc();
 					request.sharpFunc = null;
 				}
+				if (request.luaFunc != null)
+				{
+					request.luaFunc.Call();
+					request.luaFunc = null;
+				}
 			}
 		}
 		#endregion
