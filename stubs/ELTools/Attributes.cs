@@ -7,7 +7,7 @@ namespace ELTools
 
     public class InspectorTagAttribute : Attribute
     {
-        public enum TagColor { Orange, Red, Yellow, Green, Blue }
+        public enum TagColor { Orange }
 
         public InspectorTagAttribute(TagColor color, string tag) { }
     }

@@ -148,13 +148,6 @@ R['cs.meta'] = {__gc = gc, __tostring = wrap(tostr)}";
             Invoke(top, 0);
         }
 
-        public void DoString(string chunk, string chunkName = "LuaState.DoString")
-        {
-            int top = PushTraceback();
-            if (L.LoadString(chunk, chunkName) != LuaStatus.OK) Fail(top);
-            Invoke(top, 0);
-        }
-
         public LuaFunction GetFunction(string name)
         {
             int top = PushTraceback();

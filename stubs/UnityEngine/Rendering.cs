@@ -80,12 +80,11 @@ namespace UnityEngine
 
     public sealed class ShaderVariantCollection : Object
     {
-        public bool isWarmedUp { get; private set; }
-        public void WarmUp() { isWarmedUp = true; }
+        public void WarmUp() { }
     }
 
     [Flags]
-    public enum AdditionalCanvasShaderChannels { None = 0, TexCoord1 = 1 }
+    public enum AdditionalCanvasShaderChannels { TexCoord1 = 1 }
 
     public sealed class Canvas : Behaviour
     {
@@ -160,12 +159,8 @@ namespace UnityEngine
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 
-        /// <summary>There are no pixels: the texture takes the read rect's size.</summary>
-        public void ReadPixels(Rect source, int destX, int destY)
-        {
-            width = (int)source.width;
-            height = (int)source.height;
-        }
+        /// <summary>There are no pixels to read.</summary>
+        public void ReadPixels(Rect source, int destX, int destY) { }
 
         public void Apply() { }
 
@@ -181,12 +176,11 @@ namespace UnityEngine
 
     public sealed class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         /// <summary>Settable here.</summary>
         public Texture2D associatedAlphaSplitTexture { get; set; }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect }; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { rect = rect }; }
     }
 
     public static class Resources

@@ -70,14 +70,12 @@ namespace UnityEngine.UI
         float m_Value;
         [NonSerialized] public UnityEvent<float> onValueChanged = new UnityEvent<float>();
 
-        public float minValue { get; set; }
-        public float maxValue { get; set; } = 1;
         public float value
         {
             get { return m_Value; }
             set
             {
-                value = Mathf.Clamp(value, minValue, maxValue);
+                value = Mathf.Clamp01(value);
                 if (value == m_Value) return;
                 m_Value = value;
                 onValueChanged.Invoke(value);
