@@ -5,11 +5,5 @@ namespace BelmeRio
     /// </summary>
     public enum UpdateState
     {
-        None,
-        CheckVersion,
-        Downloading,
-        Extracting,
-        Complete,
-        Failed
     }
 }

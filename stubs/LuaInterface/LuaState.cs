@@ -28,7 +28,7 @@ namespace LuaInterface
         // Helpers kept in the registry. A C# function reaches Lua wrapped: it reports an error by
         // returning (cs.err, message) and the wrapper raises it, so lua_error never unwinds managed
         // frames (Mono loses track of its frames when it does). Class tables index through .get
-        // and .base and assign through .set; cs.ubox maps a handle to its one userdata.
+        // and .base; cs.ubox maps a handle to its one userdata.
         const string Boot = @"
 local gc, tostr, log = ...
 local R, ERR = debug.getregistry(), {}
@@ -51,8 +51,6 @@ local function newindex(o, k, v)
   local c = type(o) == 'table' and o or getmetatable(o)
   local t = c
   while t do
-    local s = rawget(t, '.set')[k]
-    if s then return s(o, v) end
     if rawget(t, '.get')[k] then break end
     t = rawget(t, '.base')
   end
@@ -60,7 +58,7 @@ local function newindex(o, k, v)
   rawset(o, k, v)
 end
 R['cs.newclass'] = function(m, name, base)
-  local c = {['.get'] = {}, ['.set'] = {}, ['.base'] = base, __index = index, __newindex = newindex}
+  local c = {['.get'] = {}, ['.base'] = base, __index = index, __newindex = newindex}
   m[name] = c
   setmetatable(c, c)
   rawset(c, '__gc', gc) -- after setmetatable, so that only the instances are finalized
@@ -202,11 +200,6 @@ R['cs.meta'] = {__gc = gc, __tostring = wrap(tostr)}";
         {
             L.GetField(-1, ".get");
             PushFunction(get);
-            L.SetField(-2, name);
-            L.Pop(1);
-            if (set == null) return;
-            L.GetField(-1, ".set");
-            PushFunction(set);
             L.SetField(-2, name);
             L.Pop(1);
         }

@@ -159,8 +159,12 @@ namespace UnityEngine
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 
-        /// <summary>There are no pixels to read.</summary>
-        public void ReadPixels(Rect source, int destX, int destY) { }
+        /// <summary>There are no pixels: the texture takes the read rect's size.</summary>
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+            width = (int)source.width;
+            height = (int)source.height;
+        }
 
         public void Apply() { }
 
