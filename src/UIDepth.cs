@@ -31,6 +31,9 @@ public class UIDepth : MonoBehaviour {
 			// has no effect.
 			canvas.overrideSorting = true;
 			canvas.sortingOrder = order;
+			if (needPassTexcoord1) {
+				canvas.additionalShaderChannels = AdditionalCanvasShaderChannels.TexCoord1;
+			}
 		} else {
 			// Passing true includes inactive children, so hidden renderers already carry the order
 			// when shown.
@@ -58,7 +61,7 @@ public class UIDepth : MonoBehaviour {
 			}
 			canvas.overrideSorting = true;
 			canvas.sortingOrder = order;
-			// The extra channel is only ever added here, never cleared when the flag is false.
+			// The extra channel is only ever added, never cleared when the flag is false.
 			if (needPassTexcoord1) {
 				canvas.additionalShaderChannels = AdditionalCanvasShaderChannels.TexCoord1;
 			}

@@ -62,22 +62,26 @@ public class UpdateFunction : MonoBehaviour {
                 
                 // Cleared here so only a RemoveTimer made by this callback counts.
                 skip = false;
-                allTimers[i].callback.Call();
+                Timer timer = allTimers[i];
+                timer.callback.Call();
                 if (recordTime)
                 {
                     stopwatch.Stop();
-                    Debug.LogError(allTimers[i].id +"："+stopwatch.Elapsed.TotalMilliseconds);
+                    Debug.LogError(timer.id +"："+stopwatch.Elapsed.TotalMilliseconds);
                     recordTime = false;
 
                 }
-                // A RemoveTimer call during this callback sets skip, so this timer's record and
-                // count are left alone because index i may no longer point at it.
+                // A RemoveTimer call during this callback sets skip: index i may no longer point at
+                // this timer, so it is looked up again, and left alone if it was the one removed.
+                int index = i;
                 if (skip)
                 {
                     skip = false;
+                    index = allTimers.IndexOf(timer);
                 }
-                else
+                if (index >= 0)
                 {
+                    i = index;
                     allTimers[i].record = temp;
                     allTimers[i].times--;
                     // A times of -1 counts down past zero and never hits 0, so the timer repeats

@@ -27,10 +27,10 @@ public class DepthTests
         var cv = go.GetComponent<Canvas>();
         Assert.True(cv.overrideSorting);
         Assert.Equal(7, cv.sortingOrder);
+        Assert.Equal(AdditionalCanvasShaderChannels.TexCoord1, cv.additionalShaderChannels);
         Assert.NotNull(go.GetComponent<GraphicRaycaster>());
         LuaHelper.SetUIOrder(go, 9);
         Assert.Equal(9, cv.sortingOrder);
-        Assert.Equal(AdditionalCanvasShaderChannels.TexCoord1, cv.additionalShaderChannels);
         Assert.Equal(9, LuaHelper.GetUIOrder(go));
         Assert.Equal(0, LuaHelper.GetUIOrder(c));
         Assert.Equal(9, LuaHelper.GetUIOrderInParent(c));

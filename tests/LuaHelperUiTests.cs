@@ -254,12 +254,13 @@ public class LuaHelperUiTests
             Assert.False(IsActionOnUI());
         }
         finally { Input.touches.Clear(); GameObject.Destroy(plot); }
+        Assert.False(IsActionOnUI());
 
         Assert.Equal(new Vector2(Screen.width / 2f, Screen.height / 2f), RootSize());
         var root = GameObject.FindGameObjectWithTag("UIRoot");
         SetCanvasScaler(root, 2);
         Assert.Equal(new Vector2(720, 1280), root.GetComponent<CanvasScaler>().referenceResolution);
-        Assert.Equal(ScreenOrientation.PortraitUpsideDown, Screen.orientation);
+        Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
         SetCanvasScaler(root, 1);
         Assert.Equal(ScreenOrientation.LandscapeLeft, Screen.orientation);
     }

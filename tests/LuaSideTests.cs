@@ -34,15 +34,17 @@ public class UIManagerTests
     }
 
     [Fact]
-    public void PendingPageRefusesASecondRequestAndCallBackFreesItFirst()
+    public void ASecondRequestReplacesThePendingOneAndCallBackFreesItFirst()
     {
         var ui = LuaHelper.GetUIManager();
-        ui.ShowPage("tl_d");
-        Assert.Throws<ArgumentException>(() => ui.HidePage("tl_d"));
-        Assert.DoesNotContain("PageManager.HidePage\ttl_d", Game.Log);
+        int n = 0;
+        ui.ShowPage("tl_d", 0, null, () => n += 10);
+        ui.HidePage("tl_d", () => n++);
+        Assert.Contains("PageManager.HidePage\ttl_d", Game.Log);
         ui.CallBack("tl_none");
         ui.CallBack("tl_d");
-        int n = 0;
+        Assert.Equal(1, n);
+        n = 0;
         ui.ShowPage("tl_e", 0, null, () => { n++; ui.HidePage("tl_e"); });
         ui.CallBack("tl_e");
         ui.CallBack("tl_e");

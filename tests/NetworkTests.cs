@@ -87,5 +87,12 @@ public class NetworkTests
         Game.Frames(3);
         Assert.Equal(0, calls);
         nm.CloseConnect("tnetR");
+        // a manager destroyed, as on a scene reload, leaves no connection behind for the next one
+        var other = new UnityEngine.GameObject("tnetNM").AddComponent<NetworkManager>();
+        other.CreateConnect("127.0.0.1", port, ConnectType.SOCKET, "tnetD");
+        Game.Frames(1);
+        UnityEngine.Object.Destroy(other.gameObject);
+        Game.Frames(1);
+        Assert.False(nm.ContainsConnect("tnetD"));
     }
 }

@@ -56,6 +56,10 @@ public class TimerTests
         u.RemoveTimer(u.AddTimer(F("tnetQ"), 1f, 1));
         Game.Frames(9);
         Assert.Equal(1.0, V("tnetQ"));
+        int c = u.AddTimer(F("tnetS"), 9f, 1);
+        u.AddTimer(F("tnetD", () => u.RemoveTimer(c)), 0.09f, 1);
+        Game.Frames(9);
+        Assert.Equal(1.0, V("tnetD"));
         UnityEngine.Object.Destroy(u.gameObject);
     }
 

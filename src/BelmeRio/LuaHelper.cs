@@ -168,7 +168,7 @@ namespace BelmeRio
 				//竖版
 				case 2:
 					cs.referenceResolution = new Vector2(720f, 1280f);
-					Screen.orientation = ScreenOrientation.PortraitUpsideDown;
+					Screen.orientation = ScreenOrientation.Portrait;
 					break;
 			}
 		}
@@ -182,8 +182,8 @@ namespace BelmeRio
 		}
 
 		public static bool IsActionOnUI() {
-			//支持多点触控返回true
-			if (EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId))
+			//支持多点触控返回true；没有触摸时查鼠标（pointerId -1）
+			if (EventSystem.current.IsPointerOverGameObject(Input.touchCount>0?Input.GetTouch(0).fingerId:-1))
 			{
 				return true;
 			}
@@ -230,11 +230,10 @@ namespace BelmeRio
 		}
 
 		public static Vector3Int GetVector3Int(Vector3 pos) {
-			// Each component must print as a whole number: 2 prints "2" and parses, while 2.5
-			// prints "2.5" and int.Parse throws.
-			int x =  int.Parse(pos.x.ToString());
-			int y = int.Parse(pos.y.ToString());
-			int z = int.Parse(pos.z.ToString());
+			// Each component is floored: 2.5 becomes 2.
+			int x =  Mathf.FloorToInt(pos.x);
+			int y = Mathf.FloorToInt(pos.y);
+			int z = Mathf.FloorToInt(pos.z);
 			Vector3Int v3 = new Vector3Int (x, y, z);
 			return v3;
 		}
@@ -628,8 +627,7 @@ namespace BelmeRio
 
 				string url = args [0].ToString ();
 				if (url.Length > 3) {
-					WWW www = new WWW (url);
-					Application.OpenURL (www.url);
+					Application.OpenURL (url);
 				}
 
 			} else if (fName == "ExistImg") {

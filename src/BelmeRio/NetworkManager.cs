@@ -233,6 +233,7 @@ namespace BelmeRio
             {
                 connect.Close();
             }
+            connect_dir.Clear();
             Debug.Log("~NetworkManager was destroy");
         }
 

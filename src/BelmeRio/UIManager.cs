@@ -92,9 +92,8 @@ namespace BelmeRio
 			request.pageName = pageName;
 			request.luaFunc = func;
 			request.sharpFunc = action;
-			// Add throws if this name already has a pending request, so a second call before
-			// CallBack fails before the script call is made.
-			m_LoadRequests.Add(pageName, request);
+			// A second call before CallBack replaces the pending request for this name.
+			m_LoadRequests[pageName] = request;
 			return request;
 		}
 

@@ -42,7 +42,7 @@ namespace UnityEngine
         public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
     }
 
-    public enum ScreenOrientation { PortraitUpsideDown = 2, LandscapeLeft = 3 }
+    public enum ScreenOrientation { Portrait = 1, LandscapeLeft = 3 }
 
     public static class Screen
     {

@@ -212,10 +212,4 @@ namespace UnityEngine
         /// <summary>Load keeps what it loaded, as Unity does for what is still referenced.</summary>
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
     }
-
-    public sealed class WWW
-    {
-        public string url { get; private set; }
-        public WWW(string url) { this.url = url; }
-    }
 }
