@@ -42,10 +42,10 @@ public class Common
         return null;
     }
 
-    public IEnumerator IEScaleUp(Transform transform, float scaleup, float downup)
+    public IEnumerator IEScaleUp(Transform transform, float scaleup, float uptime)
     {
         Vector3 from = transform.localScale, to = Vector3.one * scaleup;
-        return Over(downup, k => transform.localScale = k < 1 ? Vector3.Lerp(from, to, k) : to);
+        return Over(uptime, k => transform.localScale = k < 1 ? Vector3.Lerp(from, to, k) : to);
     }
 
     public IEnumerator IEScaleDown(Transform transform, float scaledown, float downtime)

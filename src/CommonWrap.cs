@@ -65,10 +65,10 @@ public class CommonWrap
 			UnityEngine.Transform transform = (UnityEngine.Transform)ToLua.CheckObject< UnityEngine.Transform>(L, 2);
 			float scaleup = (float)LuaDLL.luaL_checknumber(L, 3);
 			
-			float downup = (float)LuaDLL.luaL_checknumber(L, 4);
+			float uptime = (float)LuaDLL.luaL_checknumber(L, 4);
 			// This returns the coroutine enumerator without starting it; the Lua caller must run
 			// it (for example with StartCoroutine) or nothing animates.
-			System.Collections.IEnumerator o = common.IEScaleUp(transform, scaleup, downup);
+			System.Collections.IEnumerator o = common.IEScaleUp(transform, scaleup, uptime);
 			ToLua.Push(L, o);
 			result = 1;
 		}

@@ -511,7 +511,7 @@ namespace BelmeRio
 
 		private static EL_BlurScreen m_blurScreenComp;
 
-		public static void StartGradualBlur(string imageName, Image img, LuaFunction afterCature, float blurTime, int intensity, int blurRadius, float samplerRate, Color fadeTo)
+		public static void StartGradualBlur(string imageName, Image img, LuaFunction afterCapture, float blurTime, int intensity, int blurRadius, float samplerRate, Color fadeTo)
 		{
 			if (img == null)
 				return;
@@ -520,10 +520,10 @@ namespace BelmeRio
 			// time it fails.
 			if (m_blurScreenComp == null)
 			{
-				GameObject UICamera = GameObject.FindGameObjectWithTag("UICamera");
-				if (UICamera)
+				GameObject uiCamera = GameObject.FindGameObjectWithTag("UICamera");
+				if (uiCamera)
 				{
-					m_blurScreenComp = UICamera.GetComponent<EL_BlurScreen>();
+					m_blurScreenComp = uiCamera.GetComponent<EL_BlurScreen>();
 				}
 
 				if (m_blurScreenComp == null)
@@ -534,31 +534,31 @@ namespace BelmeRio
 
 			if (m_blurScreenComp)
 			{
-				m_blurScreenComp.StartGradualBlur(imageName, img, fadeTo, afterCature, blurTime, intensity, blurRadius, samplerRate);
+				m_blurScreenComp.StartGradualBlur(imageName, img, fadeTo, afterCapture, blurTime, intensity, blurRadius, samplerRate);
 			}
 		}
 
-		public static void StartGradualBlurWithBlurMask(Transform pt, LuaFunction afterCature, float blurTime, int intensity, int blurRadius, float samplerRate, Color fadeTo)
+		public static void StartGradualBlurWithBlurMask(Transform pt, LuaFunction afterCapture, float blurTime, int intensity, int blurRadius, float samplerRate, Color fadeTo)
 		{
 			if (pt == null)
 				return;
 
-			Transform blueMaskTransform = pt.Find("BLUR_LAYER");
+			Transform blurMaskTransform = pt.Find("BLUR_LAYER");
 			Image img = null;
 
-			if (blueMaskTransform != null)
+			if (blurMaskTransform != null)
 			{
-				img = blueMaskTransform.GetComponent<Image>();
+				img = blurMaskTransform.GetComponent<Image>();
 			}
 			else
 			{
-				GameObject BlurLayerObj = new GameObject ("BLUR_LAYER");
-				BlurLayerObj.transform.SetParent (pt);
-				img = BlurLayerObj.AddComponent<Image> ();
+				GameObject blurLayerObj = new GameObject ("BLUR_LAYER");
+				blurLayerObj.transform.SetParent (pt);
+				img = blurLayerObj.AddComponent<Image> ();
 				// The layer is placed first among its siblings so it draws behind them, and it
 				// ignores raycasts so clicks pass through it.
 				img.raycastTarget = false;
-				BlurLayerObj.transform.SetAsFirstSibling ();
+				blurLayerObj.transform.SetAsFirstSibling ();
 			}
 			if (img != null) {
 				img.rectTransform.localPosition = Vector3.zero;
@@ -566,7 +566,7 @@ namespace BelmeRio
 				// Sized to the root canvas so the blurred image covers the whole screen. An
 				// existing BLUR_LAYER without an Image is left alone, and no blur starts.
 				img.rectTransform.sizeDelta = RootSize();
-				StartGradualBlur (string.Empty, img, afterCature, blurTime, intensity, blurRadius, samplerRate, fadeTo);
+				StartGradualBlur (string.Empty, img, afterCapture, blurTime, intensity, blurRadius, samplerRate, fadeTo);
 			}
 		}
 
@@ -574,22 +574,22 @@ namespace BelmeRio
 			if (pt == null)
 				return;
 
-			Transform blueMaskTransform = pt.Find("BLACK_MASK");
+			Transform maskTransform = pt.Find("BLACK_MASK");
 			Image img = null;
 
-			if (blueMaskTransform != null)
+			if (maskTransform != null)
 			{
-				img = blueMaskTransform.GetComponent<Image>();
+				img = maskTransform.GetComponent<Image>();
 			}
 			else
 			{
-				GameObject BlurLayerObj = new GameObject ("BLACK_MASK", typeof(Image));
-				BlurLayerObj.transform.SetParent (pt);
-				img = BlurLayerObj.GetComponent<Image> ();
+				GameObject maskObj = new GameObject ("BLACK_MASK", typeof(Image));
+				maskObj.transform.SetParent (pt);
+				img = maskObj.GetComponent<Image> ();
 				// Unlike the blur layer, this mask catches raycasts, so it blocks clicks to the
 				// siblings drawn after it.
 				img.raycastTarget = true;
-				BlurLayerObj.transform.SetAsFirstSibling ();
+				maskObj.transform.SetAsFirstSibling ();
 			}
 			img.color = color;
 		}
@@ -598,10 +598,10 @@ namespace BelmeRio
 		{
 			if (m_blurScreenComp == null)
 			{
-				GameObject UICamera = GameObject.FindGameObjectWithTag("UICamera");
-				if (UICamera)
+				GameObject uiCamera = GameObject.FindGameObjectWithTag("UICamera");
+				if (uiCamera)
 				{
-					m_blurScreenComp = UICamera.GetComponent<EL_BlurScreen>();
+					m_blurScreenComp = uiCamera.GetComponent<EL_BlurScreen>();
 				}
 
 				if (m_blurScreenComp == null)
@@ -643,11 +643,11 @@ namespace BelmeRio
 				var target = float.Parse (args [1].ToString ());
 				var dur = float.Parse (args [2].ToString ());
 				var id = args [3].ToString ();
-				LuaFunction affterCallback = null;
+				LuaFunction afterCallback = null;
 				// The fifth argument is optional; without it the sequence completes with no Lua
 				// callback.
 				if (args.Length >= 5) {
-					affterCallback = (LuaFunction)args [4];
+					afterCallback = (LuaFunction)args [4];
 				}
 				Sequence sequence = DOTween.Sequence ();
 				Tweener to = DOTween.To (new DOSetter<float> ((float val) => {
@@ -655,8 +655,8 @@ namespace BelmeRio
 				}), cur, target, dur);
 				sequence.Append (to);
 				sequence.OnComplete(() => {
-					if(affterCallback != null) {
-						affterCallback.Call();
+					if(afterCallback != null) {
+						afterCallback.Call();
 					}
 				});
 				// The sequence and the tween share this id, so Lua can use the returned id to
@@ -688,12 +688,12 @@ namespace BelmeRio
 				if (raw == null) {
 					return string.Empty;
 				}
-				var bundelName = args [1].ToString ();
+				var bundleName = args [1].ToString ();
 				var assetName = args [2].ToString ();
 				var managerName = args [3];
 
-				UnityEngine.Object ass = GetResManager ().GetAsset (bundelName, assetName, typeof(Texture2D), managerName);
-				Texture2D tex2 = ass as Texture2D;
+				UnityEngine.Object asset = GetResManager ().GetAsset (bundleName, assetName, typeof(Texture2D), managerName);
+				Texture2D tex2 = asset as Texture2D;
 				if (tex2 != null) {
 					raw.texture = tex2;
 					// Returns "0" when the texture is set, "-1" when the asset is not a Texture2D,
@@ -908,18 +908,18 @@ namespace BelmeRio
 			if (filename.Contains("/")) {
 
 				string[] subPaths = filename.Split ('/');
-				string subFloder = Util.DataPath;
+				string subFolder = Util.DataPath;
 
 				// The last segment is the file name, so only the segments before it become
 				// folders. For "/chat/1/a.bin" the empty first segment yields DataPath + "/", then
 				// DataPath/chat and DataPath/chat/1 are created.
 				for (int i = 0; i < subPaths.Length - 1; i++) {
 
-					subFloder += "/";
-					subFloder += subPaths [i]; 
+					subFolder += "/";
+					subFolder += subPaths [i]; 
 
-					if (!Directory.Exists (subFloder)) {
-						Directory.CreateDirectory (subFloder);
+					if (!Directory.Exists (subFolder)) {
+						Directory.CreateDirectory (subFolder);
 					}
 				}
 			}

@@ -39,7 +39,7 @@ namespace BelmeRio
 
         // 最大可见格子数
         [ReadOnly] [InspectorTag(InspectorTagAttribute.TagColor.Orange, "最大可见格子数")]
-        private int maxShowdCellCount;
+        private int maxShowCellCount;
 
         // 每一行最多容纳cell个数量
         [Tooltip("[ 3 ] 每一行最多容纳cell个数量")]
@@ -78,7 +78,7 @@ namespace BelmeRio
 
         private bool isFirstTime;
 
-        private int starIndex;
+        private int startLineIndex;
 
         private LuaTable m_luaClass;
 
@@ -159,7 +159,7 @@ namespace BelmeRio
             }
         }
 
-        public void Init(LuaTable luaClass, string abName, string assetName, int capacity, int _starIndex)
+        public void Init(LuaTable luaClass, string abName, string assetName, int capacity, int startIndex)
         {
             // A second Init is ignored once InitFin has run, so listeners and the pool are not set
             // up twice.
@@ -172,16 +172,16 @@ namespace BelmeRio
             content = scrollRect.content;
             mask = GetComponentInChildren<Mask>();
 
-            // Clears old listeners, and InitFin adds OnValueChagned back only after the pool is
+            // Clears old listeners, and InitFin adds OnValueChanged back only after the pool is
             // ready, so scrolling never asks for cells before then.
             scrollRect.onValueChanged.RemoveAllListeners();
 
-            if (_starIndex > 0)
+            if (startIndex > 0)
             {
-                // Converts a cell index into a zero-based line index, e.g. _starIndex 7 with 3 per
+                // Converts a cell index into a zero-based line index, e.g. startIndex 7 with 3 per
                 // line gives ceil(7/3) = 3, minus one = line 2.
-                starIndex = Mathf.Max(Mathf.CeilToInt(((float)_starIndex) / ((float)perLineMaxCount)), 1);
-                starIndex = starIndex - 1;
+                startLineIndex = Mathf.Max(Mathf.CeilToInt(((float)startIndex) / ((float)perLineMaxCount)), 1);
+                startLineIndex = startLineIndex - 1;
                 isFirstTime = true;
             }
 
@@ -199,11 +199,11 @@ namespace BelmeRio
                 // One extra line is added before rounding up so a partly scrolled view still has
                 // cells at both edges, e.g. length 500, cell 100 + space 0 gives ceil(5 + 1) = 6
                 // lines, times perLineMaxCount 3 = 18 cells.
-                maxShowdCellCount = Mathf.CeilToInt(ScrollViewLength / (cellWidth + cellWidthSpace) + 1) * perLineMaxCount;
+                maxShowCellCount = Mathf.CeilToInt(ScrollViewLength / (cellWidth + cellWidthSpace) + 1) * perLineMaxCount;
             }
             else
             {
-                maxShowdCellCount = Mathf.CeilToInt(ScrollViewLength / (cellHeight + cellHeightSpace) + 1) * perLineMaxCount;
+                maxShowCellCount = Mathf.CeilToInt(ScrollViewLength / (cellHeight + cellHeightSpace) + 1) * perLineMaxCount;
             }
 
             if (prefabItemModel != null)
@@ -343,7 +343,7 @@ namespace BelmeRio
             CheckItemStatus(true);
         }
 
-        private void OnValueChagned(Vector2 data)
+        private void OnValueChanged(Vector2 data)
         {
             CheckItemStatus();
         }
@@ -367,7 +367,7 @@ namespace BelmeRio
             var startIndex = curPerLineIndex * perLineMaxCount;
 
             // 顶底部超出可视范围
-            int endIdx = Mathf.Min(startIndex + maxShowdCellCount - 1, m_curCellCount - 1);
+            int endIdx = Mathf.Min(startIndex + maxShowCellCount - 1, m_curCellCount - 1);
             if (!noticedFirst)
             {
                 // FirstNotice fires when this index, the last one of the first visible batch, gets
@@ -426,8 +426,8 @@ namespace BelmeRio
             {
                 // Horizontal content moves into negative x, so the offset is the magnitude of the
                 // non-positive part.
-                var curWigth = Mathf.Abs(Mathf.Min(content.anchoredPosition.x, 0));
-                return Mathf.FloorToInt(curWigth / (cellWidth + cellWidthSpace));
+                var curWidth = Mathf.Abs(Mathf.Min(content.anchoredPosition.x, 0));
+                return Mathf.FloorToInt(curWidth / (cellWidth + cellWidthSpace));
             }
 
             return 0;
@@ -499,14 +499,14 @@ namespace BelmeRio
                     {
                         content.anchoredPosition = new Vector2(0, 0);
                     }
-                    else if ((starIndex * (cellHeight + cellHeightSpace) + ScrollViewLength) > content.sizeDelta.y)
+                    else if ((startLineIndex * (cellHeight + cellHeightSpace) + ScrollViewLength) > content.sizeDelta.y)
                     {
                         content.anchoredPosition =
                             new Vector2(0, content.sizeDelta.y - ScrollViewLength);
                     }
                     else
                     {
-                        content.anchoredPosition = new Vector2(0, starIndex * (cellHeight + cellHeightSpace));
+                        content.anchoredPosition = new Vector2(0, startLineIndex * (cellHeight + cellHeightSpace));
 
                     }
                     isFirstTime = false;
@@ -535,13 +535,13 @@ namespace BelmeRio
                     {
                         content.anchoredPosition = new Vector2(0, 0);
                     }
-                    else if ((starIndex * (cellWidth + cellWidthSpace) + ScrollViewLength) > content.sizeDelta.x)
+                    else if ((startLineIndex * (cellWidth + cellWidthSpace) + ScrollViewLength) > content.sizeDelta.x)
                     {
                         content.anchoredPosition = new Vector2(-1 * (content.sizeDelta.x - ScrollViewLength), 0);
                     }
                     else
                     {
-                        content.anchoredPosition = new Vector2(-1 * starIndex * (cellWidth + cellWidthSpace), 0);
+                        content.anchoredPosition = new Vector2(-1 * startLineIndex * (cellWidth + cellWidthSpace), 0);
 
                     }
                     isFirstTime = false;
@@ -627,7 +627,7 @@ namespace BelmeRio
 
         private void InitFin()
         {
-            scrollRect.onValueChanged.AddListener(OnValueChagned);
+            scrollRect.onValueChanged.AddListener(OnValueChanged);
             
             ((LuaFunction)m_luaClass["AfterInitCallback"]).Call<LuaTable>(m_luaClass);
             inited = true;
@@ -707,17 +707,17 @@ namespace BelmeRio
             cell.transform.SetParent(content);
 
             // Line and position within the line, e.g. i 7 with 3 per line gives line 2, slot 1.
-            var curLinIndex = Mathf.FloorToInt(i * 1.0f / perLineMaxCount);
+            var curLineIndex = Mathf.FloorToInt(i * 1.0f / perLineMaxCount);
             var perLineIndex = i % perLineMaxCount;
             if (scrollRect.horizontal)
             {
-                cell.transform.localPosition = new Vector2(maskAdjustX + curLinIndex * (cellWidth + cellWidthSpace),
+                cell.transform.localPosition = new Vector2(maskAdjustX + curLineIndex * (cellWidth + cellWidthSpace),
                     -maskAdjustY - perLineIndex * (cellHeight + cellHeightSpace));
             }
             else
             {
                 cell.transform.localPosition = new Vector2(maskAdjustX + perLineIndex * (cellWidth + cellWidthSpace),
-                    -maskAdjustY - curLinIndex * (cellHeight + cellHeightSpace));
+                    -maskAdjustY - curLineIndex * (cellHeight + cellHeightSpace));
             }
 
             // Reset after reparenting, so a cell from the pool does not keep a scale from another
