@@ -25,8 +25,7 @@ namespace BelmeRio
         // 得到运行项目的类型,兼容编辑器模式
         public static System.Type GetType(string classname) {
             Assembly assb = Assembly.GetExecutingAssembly();
-            Type t = null;
-            t = assb.GetType(classname);
+            Type t = assb.GetType(classname);
             if (t == null) 
                 t = assb.GetType(classname);
             
@@ -132,8 +131,7 @@ namespace BelmeRio
 		/// <returns>The empty game object.</returns>
 		public static GameObject CreateEmpty(string name) 
 		{
-			GameObject go = new GameObject (name);
-			return go;
+			return new GameObject (name);
 		}
 
 		public static bool IsNetConnect() {
@@ -234,8 +232,7 @@ namespace BelmeRio
 			int x =  Mathf.FloorToInt(pos.x);
 			int y = Mathf.FloorToInt(pos.y);
 			int z = Mathf.FloorToInt(pos.z);
-			Vector3Int v3 = new Vector3Int (x, y, z);
-			return v3;
+			return new Vector3Int (x, y, z);
 		}
 
 		public static void AddSliderEvent(Slider slider, LuaFunction luafunc)
@@ -463,8 +460,7 @@ namespace BelmeRio
 			mainCamera.targetTexture = null;
 			RenderTexture.active = null;
 
-			Sprite sp = Sprite.Create(screenShot, rect, new Vector2(0.5f, 0.5f));
-			return sp;
+			return Sprite.Create(screenShot, rect, new Vector2(0.5f, 0.5f));
 		}
 
 		public static void ObjAddEventListener(GameObject obj, EventTriggerListenerType type, LuaFunction callback)
@@ -751,7 +747,7 @@ namespace BelmeRio
 				// The keyword below belongs to this shader, so the shader must be swapped in
 				// before toggling it.
 				if (mat.shader.name != grayShaderName) {
-					mat.shader = Shader.Find ("Sprites/SpriteMaskableGray");
+					mat.shader = Shader.Find (grayShaderName);
 				}
 				if (isSet)
 				{
@@ -781,7 +777,7 @@ namespace BelmeRio
 			{
 				Material mat = item.material;
 				if (mat.shader.name != grayShaderName) {
-					mat.shader = Shader.Find ("Sprites/SpriteMaskableGray");
+					mat.shader = Shader.Find (grayShaderName);
 				}
 				if (maskable) {
 					mat.EnableKeyword ("_MASKABLE_ON");
@@ -981,8 +977,7 @@ namespace BelmeRio
 			string fullPath = Util.DataPath + filename;
 
 			if (File.Exists (fullPath)) {
-				byte[] bytes = File.ReadAllBytes (fullPath);
-				return bytes;
+				return File.ReadAllBytes (fullPath);
 			}
 			return null;
 		}
@@ -1169,7 +1164,7 @@ namespace BelmeRio
 			// The camera is the canvas's worldCamera, which is null for overlay canvases. The
 			// result is relative to the canvas pivot, so it lines up as anchoredPosition when rect
 			// is anchored there.
-			RectTransformUtility.ScreenPointToLocalPointInRectangle (canvas.transform as RectTransform,(Vector2) Camera.main.WorldToScreenPoint(point), canvas.worldCamera,out viewpos);
+			RectTransformUtility.ScreenPointToLocalPointInRectangle (canvas.transform as RectTransform,Camera.main.WorldToScreenPoint(point), canvas.worldCamera,out viewpos);
 			rect.anchoredPosition = viewpos;
 		}
 	}

@@ -34,7 +34,7 @@ namespace BelmeRio
         {
             if (ContainsConnect(name))
             {
-                if (connect_dir[name as string] is SocketClient client && client.client != null && client.client.Connected)
+                if (connect_dir[name] is SocketClient client && client.client != null && client.client.Connected)
                     return client;
                 else
                     CloseConnect(name);
@@ -139,7 +139,7 @@ namespace BelmeRio
         {
             // Throws KeyNotFoundException for a name not yet registered, so callers check
             // ContainsConnect first.
-            return connect_dir[name as string] as IConnect;
+            return connect_dir[name];
         }
         /// <summary>
         /// 关闭服务器
@@ -152,9 +152,8 @@ namespace BelmeRio
                 IConnect connect = GetConnect(name);
                 // Removing the entry before closing stops Update from dispatching for it; any
                 // pending connect callback is dropped as well.
-                connect_dir.Remove(name as string);
+                connect_dir.Remove(name);
                 connect.Close();
-                connect = null;
                 m_ConnectRequests.Remove(name);
             }
         }
@@ -247,7 +246,7 @@ namespace BelmeRio
             Debug.LogWarning("public void OnConnect(string name) public void OnConnect(string name) public void OnConnect(string name)");
             // The name must still have a pending entry, or the indexer throws. The callback fires
             // once and the entry is removed; with no callback the entry stays until CloseConnect.
-            ConnectDelegat delegat = m_ConnectRequests[name as string];
+            ConnectDelegat delegat = m_ConnectRequests[name];
 
             if (delegat.delegateAction != null)
             {

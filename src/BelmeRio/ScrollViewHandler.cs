@@ -180,7 +180,7 @@ namespace BelmeRio
             {
                 // Converts a cell index into a zero-based line index, e.g. startIndex 7 with 3 per
                 // line gives ceil(7/3) = 3, minus one = line 2.
-                startLineIndex = Mathf.Max(Mathf.CeilToInt(((float)startIndex) / ((float)perLineMaxCount)), 1);
+                startLineIndex = Mathf.Max(Mathf.CeilToInt((float)startIndex / perLineMaxCount), 1);
                 startLineIndex = startLineIndex - 1;
                 isFirstTime = true;
             }
@@ -480,7 +480,7 @@ namespace BelmeRio
         private void UpdateContentSize()
         {
             // At least one line, so an empty list still has a size of zero cells plus adjustments.
-            var curLineCount = Mathf.Max(Mathf.CeilToInt(((float) m_curCellCount) / ((float) perLineMaxCount)), 1);
+            var curLineCount = Mathf.Max(Mathf.CeilToInt((float)m_curCellCount / perLineMaxCount), 1);
 
             if (scrollRect.vertical)
             {
@@ -734,7 +734,7 @@ namespace BelmeRio
                 //  如果最晚第一个满足条件（items）的item被加载了，
                 //  那么与第一个同行的其他cell也都绝对被添加到content里了
                 //  同时保证第一通知会在active的时候调用
-                if (firstNoticeIdx != null && firstNoticeIdx.HasValue && i >= firstNoticeIdx.GetValueOrDefault())
+                if (firstNoticeIdx.HasValue && i >= firstNoticeIdx.Value)
                 {
                     noticedFirst = true;
                     ((LuaFunction)m_luaClass["FirstNotice"]).Call<LuaTable>(m_luaClass);

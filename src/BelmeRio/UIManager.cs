@@ -34,7 +34,7 @@ namespace BelmeRio
 		/// <param name="arguments">参数</param>
 		public void ShowPage(string pageName, int bgType = 0, LuaTable arguments = null, Action action = null, LuaFunction func = null)
 		{
-			LoadUIRequest request = createRequest(pageName, action, func);
+			createRequest(pageName, action, func);
 			Util.CallMethod("PageManager", "ShowPage", pageName, bgType, arguments);
 		}
 
@@ -44,7 +44,7 @@ namespace BelmeRio
 		/// <param name="pageName">页面名称</param>
 		public void HidePage(string pageName, System.Action action = null, LuaFunction func = null)
 		{
-			LoadUIRequest request = createRequest(pageName, action, func);
+			createRequest(pageName, action, func);
 			Util.CallMethod("PageManager", "HidePage", pageName);
 		}
 
@@ -54,7 +54,7 @@ namespace BelmeRio
 		/// <param name="targetPageName"></param>
 		public void ReplacePage(string targetPageName, int bgType = 0, LuaTable arguments = null, Action action = null, LuaFunction func = null)
 		{
-			LoadUIRequest request = createRequest(targetPageName, action, func);
+			createRequest(targetPageName, action, func);
 			Util.CallMethod("PageManager", "ReplacePage", targetPageName, bgType, arguments);
 		}
 
@@ -65,7 +65,7 @@ namespace BelmeRio
 		{
 			// Keyed by this fixed name, so the script layer must call CallBack("HideAllPage") to
 			// finish it.
-			LoadUIRequest request = createRequest("HideAllPage", action, func);
+			createRequest("HideAllPage", action, func);
 			Util.CallMethod("PageManager", "HideAllPage");
 		}
 
