@@ -4,11 +4,6 @@ using UnityEngine;
 
 public class BelmeRio_GameObjectPoolWrap
 {
-	private static LuaCSFunction getFunction;
-	private static LuaCSFunction removeFunction;
-	private static LuaCSFunction createFunction;
-	private static LuaCSFunction toStringFunction;
-
 	public BelmeRio_GameObjectPoolWrap()
 	{
 	}

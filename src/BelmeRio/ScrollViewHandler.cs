@@ -92,8 +92,6 @@ namespace BelmeRio
 
         private bool inited = false;
 
-        private int firstInit;
-
         private List<ScrollViewHandlerItem> m_privatePool = new List<ScrollViewHandlerItem>();
 
         private bool hasUnactiveItem;
