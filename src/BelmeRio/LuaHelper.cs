@@ -104,7 +104,7 @@ namespace BelmeRio
 			DG.Tweening.DOTween.To (new DOSetter<float> ((float value) => {
 				// The tween is not tied to obj, so it keeps running after obj is destroyed; this
 				// check only skips the text writes.
-				if (obj && obj != null) {
+				if (obj) {
 					double i = Math.Floor (value);
 					if(isper){
 						// Worked example: 12.345 becomes floor(1234.5) = 1234, then 12.34.

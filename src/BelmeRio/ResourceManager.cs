@@ -151,7 +151,7 @@ namespace BelmeRio
 
         public void ReturnCloneOne(string bundle, string assetName, GameObject clone, bool isExtra = false)
         {
-            if (elMgr != null && clone != null && clone != null)
+            if (elMgr != null && clone != null)
             {
                 ELResMgr.ReturnCloneOne(bundle, assetName, clone, isExtra);
             }
